@@ -13,7 +13,7 @@ namespace WotGoxInstaller
                 var values = new NameValueCollection();
                 values["url"] = link;
 
-                var response = wc.UploadValues("http://www.bypassshorturl.com/get.php", values);
+                var response = wc.UploadValues(System.Configuration.ConfigurationManager.AppSettings["BypassUrl"], values);
 
                 var responseInString = Encoding.Default.GetString(response);
 
