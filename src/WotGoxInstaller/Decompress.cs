@@ -28,13 +28,13 @@ namespace WotGoxInstaller
             var zipFiles = new ZipEntries(extr.ArchiveFileNames.ToArray());
 
             var rootDirectories = zipFiles.GetRootDirectories();
-            if (rootDirectories.All(f => f.File.ToLower().StartsWith("res_mods")))
+            if (rootDirectories.Count > 0 && rootDirectories.All(f => f.File.ToLower().StartsWith("res_mods")))
             {
                 Trace.WriteLine("Case: res_mods");
                 extr.ExtractFiles(wotRootFolder,
                     zipFiles.Where(z => z.File.StartsWith("res_mods")).Select(z => z.File).ToArray());
             }
-            else if (rootDirectories.All(f => f.File.ToLower().StartsWith(wotVersionDirectory)))
+            else if (rootDirectories.Count > 0 && rootDirectories.All(f => f.File.ToLower().StartsWith(wotVersionDirectory)))
             {
                 Trace.WriteLine("Case: res_mods\\" + wotVersionDirectory);                
                 extr.ExtractFiles(Path.Combine(wotRootFolder, "res_mods" ),
@@ -43,13 +43,13 @@ namespace WotGoxInstaller
             else if (rootDirectories.Any(f => WotUtils.WotVersionDirectoryRoots.Contains(f.RootDirectory)))
             {
                 Trace.WriteLine("Case: res_mods\\"  + wotVersionDirectory+"\\WotVersionDirectoryRoots");
-                extr.ExtractArchive(Path.Combine(wotRootFolder, "res_mods\\" + wotVersionDirectory));
+                extr.ExtractArchive(Path.Combine(wotRootFolder, "res_mods", wotVersionDirectory));
             }
             else if (rootDirectories.Count() == 0 &&
                      zipFiles.Any(f => Path.GetExtension(f.File).ToLower() == ".pyc"))
             {
                 Trace.WriteLine("Case: just mod files");
-                extr.ExtractArchive(Path.Combine(Path.Combine(wotRootFolder, "res_mods\\" + wotVersionDirectory), "\\scripts\\client\\mods"));
+                extr.ExtractArchive(Path.Combine(wotRootFolder, "res_mods", wotVersionDirectory, "scripts", "client", "mods"));
             }
             else if (zipFiles.Any(f => f.File.Contains(wotVersionDirectory)) || zipFiles.ContainsWotVersionDirectoryRoots)
             {
@@ -93,7 +93,7 @@ namespace WotGoxInstaller
                 foreach (var zipFile in zipFiles.Where(f => f.File.StartsWith(selected) && !f.IsDirectory))
                 {
 
-                    var file = zipFile.File.Replace(selected, "").Trim('\\');
+                    var file = zipFile.File.Replace(selected, "").Trim(Path.DirectorySeparatorChar);
 
                     var installDirectory = string.Empty;
                     if (file.ToLower().StartsWith("res_mods"))
@@ -195,7 +195,7 @@ namespace WotGoxInstaller
         public List<ZipEntry> GetRootDirectories()
         {
             var result = new List<ZipEntry>();
-            var min = this.Where(z => z.IsDirectory).Min(z => z.DirectoryCount);
+            var min = this.Where(z => z.IsDirectory).Select(z => z.DirectoryCount).DefaultIfEmpty().Min();
             foreach (var zipFile in this.Where(z => z.IsDirectory && z.DirectoryCount == min))
             {
                 result.Add(zipFile);
