@@ -33,6 +33,7 @@ namespace ModSite
             var site = context.Request.Url.GetLeftPart(UriPartial.Authority) + "/";
             var path = context.Request.Url.AbsolutePath.Split('/');
             var name = path.Length > 2 ? Path.GetFileName(Uri.UnescapeDataString(path[2])) : "";
+            var file = Path.Combine(folder, name);
             try
             {
                 if (path[1] == "feed")
@@ -59,14 +60,14 @@ namespace ModSite
                         Write(response, answer.Headers["Location"]);
                     }
                 }
-                else if (!File.Exists(Path.Combine(folder, name)))
+                else if (!File.Exists(file))
                     response.StatusCode = 404;
                 else if (path[1] == "s")
                     response.Redirect(site + "mods/" + Uri.EscapeDataString(name));
                 else if (path[1] == "mods")
                     Write(response, "<h1>" + name + "</h1><a href=\"" + site + "files/" + Uri.EscapeDataString(name) + "\">" + name + "</a>");
                 else if (path[1] == "files")
-                    using (var file = File.OpenRead(Path.Combine(folder, name))) file.CopyTo(response.OutputStream);
+                    using (var stream = File.OpenRead(file)) stream.CopyTo(response.OutputStream);
             }
             catch (Exception ex)
             {

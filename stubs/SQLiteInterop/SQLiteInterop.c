@@ -33,7 +33,7 @@ int sqlite3_prepare_interop(sqlite3 *db, const char *sql, int nbytes, sqlite3_st
                             const char **tail, int *tailLen)
 {
     int rc = sqlite3_prepare_v2(db, sql, nbytes, stmt, tail);
-    *tailLen = *tail ? (int)strlen(*tail) : 0;
+    with_length(*tail, tailLen);
     return rc;
 }
 
