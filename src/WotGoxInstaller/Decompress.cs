@@ -121,6 +121,8 @@ namespace WotGoxInstaller
                     }
 
                     file = Path.Combine(installDirectory, file);
+                    if (!Path.GetFullPath(file).StartsWith(Path.GetFullPath(installDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+                        throw new ArgumentException("Outside the install folder! File:" + zipFile.File);
                     var fileInfo = new FileInfo(file);
                     if (!fileInfo.Directory.Exists)
                     {

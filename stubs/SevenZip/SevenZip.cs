@@ -53,6 +53,8 @@ namespace SevenZip
                 foreach (var entry in archive.Entries.Where(e => fileNames.Contains(Name(e))))
                 {
                     var path = Path.Combine(directory, Name(entry));
+                    if (!Path.GetFullPath(path).StartsWith(Path.GetFullPath(directory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+                        throw new ArgumentException("Outside the folder: " + Name(entry));
                     Directory.CreateDirectory(entry.IsDirectory ? path : Path.GetDirectoryName(path));
                     if (entry.IsDirectory) continue;
                     using (var stream = File.Create(path))

@@ -49,6 +49,8 @@ namespace WotGoxInstaller.Tests
             Decompress.ExtractZipFile(Zip("d.pyc"), wot);
             Decompress.ExtractZipFile(Zip("MyMod/", "MyMod/res_mods/", "MyMod/res_mods/0.9.5/", "MyMod/res_mods/0.9.5/gui/e.xml"), wot);
             Assert.Throws<ArgumentException>(() => Decompress.ExtractZipFile(Zip("docs/", "docs/readme.txt"), wot));
+            foreach (var outside in new[] { Zip("res_mods/", "res_mods/../../f.xml"), Zip("MyMod/", "MyMod/res_mods/0.9.5/../../../g.xml") })
+                Assert.Throws<ArgumentException>(() => Decompress.ExtractZipFile(outside, wot));
 
             var installed = Directory.GetFiles(wot, "*", SearchOption.AllDirectories)
                 .Select(f => f.Substring(wot.Length + 1).Replace(Path.DirectorySeparatorChar, '/')).OrderBy(f => f);
