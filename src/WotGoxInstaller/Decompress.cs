@@ -165,7 +165,7 @@ namespace WotGoxInstaller
 
         public bool IsDirectory
         {
-            get { return Path.GetExtension(File) == "" || Path.GetExtension(File).Length != 4; }
+            get { return Path.GetExtension(File) == "" || Path.GetExtension(File).Skip(1).All(char.IsDigit); }
         }
 
         public int DirectoryCount

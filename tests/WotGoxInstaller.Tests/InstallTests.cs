@@ -44,7 +44,7 @@ namespace WotGoxInstaller.Tests
         {
             var wot = NewWotFolder();
             Decompress.ExtractZipFile(Zip("res_mods/", "res_mods/0.9.5/", "res_mods/0.9.5/gui/", "res_mods/0.9.5/gui/a.xml"), wot);
-            Decompress.ExtractZipFile(Zip("0.9.5/", "0.9.5/gui/", "0.9.5/gui/b.xml"), wot);
+            Decompress.ExtractZipFile(Zip("0.9.5/", "0.9.5/gui/", "0.9.5/gui/b.json"), wot);
             Decompress.ExtractZipFile(Zip("gui/", "gui/c.xml"), wot);
             Decompress.ExtractZipFile(Zip("d.pyc"), wot);
             Decompress.ExtractZipFile(Zip("MyMod/", "MyMod/res_mods/", "MyMod/res_mods/0.9.5/", "MyMod/res_mods/0.9.5/gui/e.xml"), wot);
@@ -56,7 +56,7 @@ namespace WotGoxInstaller.Tests
                 .Select(f => f.Substring(wot.Length + 1).Replace(Path.DirectorySeparatorChar, '/')).OrderBy(f => f);
             Assert.Equal(new[]
             {
-                "res_mods/0.9.5/gui/a.xml", "res_mods/0.9.5/gui/b.xml", "res_mods/0.9.5/gui/c.xml",
+                "res_mods/0.9.5/gui/a.xml", "res_mods/0.9.5/gui/b.json", "res_mods/0.9.5/gui/c.xml",
                 "res_mods/0.9.5/gui/e.xml", "res_mods/0.9.5/scripts/client/mods/d.pyc", "version.xml"
             }, installed);
             Assert.Equal("d.pyc", File.ReadAllText(Path.Combine(wot, "res_mods/0.9.5/scripts/client/mods/d.pyc")));
