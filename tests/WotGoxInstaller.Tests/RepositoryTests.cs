@@ -31,7 +31,8 @@ namespace WotGoxInstaller.Tests
             {
                 Item("One", "<p>A mod</p>" + DownloadLink("http://s.test/1")),
                 Item("Two", DownloadLink("http://s.test/2a") + home + DownloadLink("http://s.test/2b")),
-                Item("None", home)
+                Item("None", home),
+                Item("One", DownloadLink("http://s.test/1a"))
             }));
             Repository.AddSyndicationFeed(new SyndicationFeed(new[] { Item("One", DownloadLink("http://s.test/1b")) }));
 

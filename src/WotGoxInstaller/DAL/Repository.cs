@@ -26,9 +26,9 @@ namespace WotGoxInstaller.DAL
 
                         downloadLink = downloadLink.TrimEnd(';');
 
-                        if (db.ModEntries.Any(m => m.Title == item.Title.Text))
+                        if (db.ModEntries.Local.Any(m => m.Title == item.Title.Text) || db.ModEntries.Any(m => m.Title == item.Title.Text))
                         {
-                            var entry = db.ModEntries.Single(m => m.Title == item.Title.Text);
+                            var entry = db.ModEntries.Local.SingleOrDefault(m => m.Title == item.Title.Text) ?? db.ModEntries.Single(m => m.Title == item.Title.Text);
                             entry.DownloadLink = downloadLink;
                             entry.DetailLink = item.Links.Count > 0 ? item.Links[0].Uri.OriginalString: "";
                             entry.PubDate = item.PublishDate.DateTime;
