@@ -16,10 +16,10 @@ namespace WotGoxInstaller.DAL
                     var list = LinkFinder.Find(item.Summary.Text);
                     if (list.Any(l => l.Text == "Download Link"))
                     {
-                        var detailLink = list.Where(l => l.Text == "Download Link");
+                        var downloadLinks = list.Where(l => l.Text == "Download Link");
 
                         var downloadLink = string.Empty;
-                        foreach (var linkItem in detailLink)
+                        foreach (var linkItem in downloadLinks)
                         {
                             downloadLink += linkItem.Href + ";";
                         }
