@@ -9,8 +9,6 @@ namespace WotGoxInstaller
         {
             var destFile = string.Empty;
             
-            long totalRead = 0;
-            
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(fileUrl);
 
             using (HttpWebResponse response = (HttpWebResponse)req.GetResponse())
@@ -27,7 +25,6 @@ namespace WotGoxInstaller
                         while (numRead > 0)
                         {
                             fs.Write(buffer, 0, numRead);
-                            totalRead += numRead;
                             numRead = stream.Read(buffer, 0, buffer.Length);
                         }
                     }
