@@ -1,4 +1,4 @@
-// Stand-in for the outside servers the jobs talk to: the mod site's RSS feed, the ad shortener,
+// Stand-in for the outside servers the program talks to: the mod site's RSS feed, the ad shortener,
 // the file host and the bypass service, all on 127.0.0.1:8642, serving the mod archives of the
 // folder named on the command line. Usage: mono ModSite.exe FOLDER
 using System;
