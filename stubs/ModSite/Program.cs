@@ -8,7 +8,6 @@ using System.Net;
 using System.ServiceModel.Syndication;
 using System.Text;
 using System.Threading.Tasks;
-using System.Web;
 using System.Xml;
 
 namespace ModSite
@@ -53,7 +52,7 @@ namespace ModSite
                 else if (path[1] == "get.php")
                 {
                     var shortLink = (HttpWebRequest)WebRequest.Create(
-                        HttpUtility.ParseQueryString(new StreamReader(context.Request.InputStream).ReadToEnd())["url"]);
+                        WebUtility.UrlDecode(new StreamReader(context.Request.InputStream).ReadToEnd().Split('=')[1]));
                     shortLink.AllowAutoRedirect = false;
                     using (var answer = shortLink.GetResponse())
                     {
